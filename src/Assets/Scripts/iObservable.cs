@@ -1,0 +1,5 @@
+public interface iObservable
+{
+	void addObserver(iObserver o);
+	void notify();
+}

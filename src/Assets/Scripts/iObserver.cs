@@ -1,0 +1,4 @@
+public interface iObserver
+{
+	void OnNotify();
+}
