@@ -38,7 +38,7 @@ public class Score : Observable
 
 	public string GetBird()
 	{
-		int diff = TargetScore - CurrentScore;
+		int diff = CurrentScore - TargetScore;
 		return (birdNames.ContainsKey(diff)) ? birdNames[diff] : string.Empty;
 	}
 

@@ -116,7 +116,7 @@ public class SmallOptionsView : MonoBehaviour, iObserver
 		{
 			MusicImage.sprite = MusicOn;
 		}
-		SfxImage.sprite = soundController.IsSfxMuted ? SfxOn : SfxOff;
+		SfxImage.sprite = soundController.IsSfxMuted ? SfxOff : SfxOn;
 		OptionsImage.sprite = isExpanded ? OptionsOff : OptionsOn;
 	}
 }

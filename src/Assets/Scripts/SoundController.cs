@@ -11,8 +11,8 @@ public class SoundController : Observable
 
 	public float MinVolume { get { return 0; } }
 	public float MaxVolume { get { return 1; } }
-	public float MusicVolume { get { return musicVolume; } set { musicVolume = value; changed(); } }
-	public float SfxVolume { get { return sfxVolume; } set { sfxVolume = value; changed(); } }
+	public float MusicVolume { get { return musicVolume; } set { if (musicVolume != value) { musicVolume = value; changed(); } } }
+	public float SfxVolume { get { return sfxVolume; } set { if (sfxVolume != value) { sfxVolume = value; changed(); } } }
 	public bool IsMusicMuted { get { return isMusicMuted; } }
 	public bool IsSfxMuted { get { return isSfxMuted; } }
 
