@@ -1,5 +1,5 @@
-// The host's part, which Unity does: it builds each scene's objects and sets their serialized fields as the scene
-// files would (they are not written; the art is blank placeholders), and stands in for the player's pointer.
+// The host's part: builds each scene's objects and sets their serialized fields as Unity does from the scene files
+// (not written; the art is blank placeholders), and stands in for the player's pointer.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -13,9 +13,8 @@ public static class Scenes
 {
 	// Build index 0 is the opening scene, 1 to 4 the level-select pages, then the levels.
 	public const int FirstLevel = 5, LevelCount = 8;
-	static readonly int[] pars = { 2, 3, 4, 3, 4, 5, 3, 4 };
 
-	public static void Start(string folder)
+	public static LevelManager Start(string folder)
 	{
 		Directory.CreateDirectory(folder);
 		Engine.Reset();
@@ -23,6 +22,7 @@ public static class Scenes
 		Engine.BuildScene = Build;
 		SceneManager.LoadScene(0);
 		Engine.Frame();
+		return Object.FindObjectOfType<LevelManager>();
 	}
 
 	public static void Frames(int count)
@@ -38,7 +38,7 @@ public static class Scenes
 		if (index == 0) Opening();
 		else if (index < FirstLevel)
 			for (int page = 0; page < 4; ++page) Set(new GameObject("Page " + (page + 1)).AddComponent<LoadLevel>(), "index", page);
-		else Level(pars[(index - FirstLevel) % pars.Length]);
+		else Level(2 + (index - FirstLevel) % 3);
 	}
 
 	static void Opening()
@@ -61,7 +61,7 @@ public static class Scenes
 		ball.AddComponent<Collider>();
 		ball.AddComponent<AudioSource>();
 		Putt putt = ball.AddComponent<Putt>();
-		Set(putt, "layerMask", (LayerMask)(1 << 8));
+		Set(putt, "layerMask", new LayerMask { value = 1 << 8 });
 		Set(putt, "puttSounds", new List<AudioClip> { new AudioClip { name = "putt" } });
 		ball.AddComponent<UndoPutt>();
 
@@ -101,7 +101,7 @@ public static class Scenes
 		return animator;
 	}
 
-	// A view's images, buttons and sliders, each on an object named after the field, and a placeholder for each sprite.
+	// A view's images, buttons and sliders, each on an object named after its field; a placeholder for each sprite.
 	static T UI<T>(T view) where T : MonoBehaviour
 	{
 		foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
@@ -121,30 +121,30 @@ public static class Scenes
 
 	public static void Click(string button) => Find<Button>(button).onClick.Invoke();
 
-	// The ball's pointer events: down on the ball starts a putt where Putt allows it; up lets go, moved by (x, y).
+	// The ball's pointer events: down starts a putt where Putt allows it; up lets go, moved by (x, y).
 	public static void PointerDown()
 	{
-		Putt putt = Object.FindObjectOfType<Putt>();
+		Putt putt = Ball;
 		Input.mousePosition = Camera.main.WorldToScreenPoint(putt.transform.position);
 		if (putt.isMouseOverThis() && putt.isPuttable()) putt.StartPutt();
 	}
 
 	public static void PointerUp(float x, float y)
 	{
-		Putt putt = Object.FindObjectOfType<Putt>();
 		Input.mousePosition += new Vector3(x, y, 0);
-		if (putt.IsBallBeingPutted) putt.PuttBall();
+		if (Ball.IsBallBeingPutted) Ball.PuttBall();
 	}
 
 	// Waits until the ball can be putted, putts it and runs frames until it is still.
 	public static void PlayPutt(float x, float y)
 	{
-		Putt putt = Object.FindObjectOfType<Putt>();
-		while (!putt.isPuttable()) Engine.Frame();
+		while (!Ball.isPuttable()) Engine.Frame();
 		PointerDown();
 		PointerUp(x, y);
-		do Engine.Frame(); while (putt.isMoving());
+		do Engine.Frame(); while (Ball.isMoving());
 	}
+
+	static Putt Ball => Object.FindObjectOfType<Putt>();
 
 	// A drag on the background by x over the given frames.
 	public static void Drag(float x, int frames)

@@ -1,4 +1,4 @@
-// A plain stand-in for Unity's camera, physics, sound and animation, not Unity itself: a pinhole camera, spheres that
+// A plain stand-in for Unity's camera, physics, sound and animation, not Unity itself: a pinhole camera (60 degrees), spheres that
 // move by their velocity without colliding, and sound state without a sound device.
 using System;
 using System.Collections.Generic;
@@ -7,9 +7,8 @@ namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		public float fieldOfView = 60;
 		public static Camera main => GameObject.FindGameObjectWithTag("MainCamera")?.GetComponent<Camera>();
-		float focal => Screen.height / 2f / MathF.Tan(fieldOfView * Mathf.Deg2Rad / 2);
+		float focal => Screen.height / 2f / MathF.Tan(30 * Mathf.Deg2Rad);
 
 		public Vector3 WorldToScreenPoint(Vector3 position)
 		{
@@ -36,7 +35,6 @@ namespace UnityEngine
 	{
 		public int value;
 		public static implicit operator int(LayerMask mask) => mask.value;
-		public static implicit operator LayerMask(int value) => new LayerMask { value = value };
 	}
 
 	public static class Physics
@@ -46,13 +44,10 @@ namespace UnityEngine
 			hitInfo = default;
 			foreach (Collider c in Engine.Live<Collider>())
 			{
-				if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
-				Vector3 o = c.transform.position - ray.origin;
-				float along = System.Numerics.Vector3.Dot(o.N, ray.direction.N);
-				float miss = c.radius * c.radius - (o.magnitude * o.magnitude - along * along);
-				float distance = along - MathF.Sqrt(Math.Max(miss, 0));
-				if (miss < 0 || distance < 0 || distance > maxDistance) continue;
-				maxDistance = distance;
+				float along = System.Numerics.Vector3.Dot((c.transform.position - ray.origin).N, ray.direction.N);
+				if ((layerMask & (1 << c.gameObject.layer)) == 0 || along < 0 || along > maxDistance) continue;
+				if ((ray.origin + ray.direction * along - c.transform.position).magnitude > c.radius) continue;
+				maxDistance = along;
 				hitInfo.transform = c.transform;
 			}
 			return hitInfo.transform != null;

@@ -2,7 +2,6 @@
 // Engine is for the host only: it builds each scene's objects through BuildScene and runs the frames.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
@@ -24,7 +23,6 @@ namespace UnityEngine
 			objects.Clear();
 			SceneManager.sceneLoaded = null;
 			SceneManager.pending = -1;
-			Time.timeSinceLevelLoad = 0;
 		}
 
 		public static void Frame(float deltaTime = 1 / 60f)
@@ -79,10 +77,10 @@ namespace UnityEngine
 		public static bool GetMouseButtonUp(int button) => mouseButtonUp;
 	}
 
+	// Set by the host.
 	public static class Screen
 	{
-		public static int width { get; set; } = 1280;
-		public static int height { get; set; } = 720;
+		public static int width = 1280, height = 720;
 	}
 
 	public static class Application
@@ -98,33 +96,22 @@ namespace UnityEngine
 	// Kept in a file under persistentDataPath, so that they last from one run to the next.
 	public static class PlayerPrefs
 	{
-		static string file;
-		static Dictionary<string, string> values;
+		static string path => Path.Combine(Application.persistentDataPath, "prefs.json");
+		static Dictionary<string, float> Values() =>
+			File.Exists(path) ? JsonSerializer.Deserialize<Dictionary<string, float>>(File.ReadAllText(path)) : new Dictionary<string, float>();
 
-		static Dictionary<string, string> Values()
+		public static float GetFloat(string key, float defaultValue) => Values().GetValueOrDefault(key, defaultValue);
+		public static int GetInt(string key, int defaultValue) => (int)GetFloat(key, defaultValue);
+		public static void SetInt(string key, int value) => SetFloat(key, value);
+		public static void SetFloat(string key, float value)
 		{
-			string path = Path.Combine(Application.persistentDataPath, "prefs.json");
-			if (path != file)
-			{
-				file = path;
-				values = File.Exists(path) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(path)) : new Dictionary<string, string>();
-			}
-			return values;
+			Dictionary<string, float> values = Values();
+			values[key] = value;
+			File.WriteAllText(path, JsonSerializer.Serialize(values));
 		}
-
-		static void Set(string key, IFormattable value)
-		{
-			Values()[key] = value.ToString(null, CultureInfo.InvariantCulture);
-			File.WriteAllText(file, JsonSerializer.Serialize(values));
-		}
-
-		public static int GetInt(string key, int defaultValue) => Values().TryGetValue(key, out string v) ? int.Parse(v) : defaultValue;
-		public static float GetFloat(string key, float defaultValue) => Values().TryGetValue(key, out string v) ? float.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
-		public static void SetInt(string key, int value) => Set(key, value);
-		public static void SetFloat(string key, float value) => Set(key, value);
 	}
 
-	// The engine's console is the standard error, apart from what the game shows.
+	// The console is the standard error, apart from what the game shows.
 	public static class Debug
 	{
 		public static void Log(object message) => Console.Error.WriteLine(message);

@@ -97,7 +97,6 @@ namespace UnityEngine
 	{
 		public Vector3 position { get; set; }
 		public Quaternion rotation { get; set; } = Quaternion.Euler(0, 0, 0);
-		public Transform parent { get; set; }
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value.x, value.y, value.z); }
 
 		public void RotateAround(Vector3 point, Vector3 axis, float angle)
@@ -113,16 +112,12 @@ namespace UnityEngine
 			rotation = Quaternion.Euler(MathF.Asin(-f.y) * Mathf.Rad2Deg, MathF.Atan2(f.x, f.z) * Mathf.Rad2Deg, 0);
 		}
 
-		public T GetComponentInChildren<T>() where T : Component =>
-			GetComponent<T>() ?? Engine.Live<T>().FirstOrDefault(c => IsBelow(c.transform.parent));
-
-		bool IsBelow(Transform t) => t != null && (t == this || IsBelow(t.parent));
+		// No hierarchy of objects: there are no children.
+		public T GetComponentInChildren<T>() where T : Component => GetComponent<T>();
 	}
 
-	[AttributeUsage(AttributeTargets.Field)]
 	public class SerializeField : Attribute { }
 
-	[AttributeUsage(AttributeTargets.Class)]
 	public class RequireComponent : Attribute
 	{
 		public RequireComponent(Type type) { }
