@@ -1,5 +1,5 @@
-// A plain stand-in for Unity's camera, physics, sound and animation, not Unity itself: a pinhole camera (60 degrees), spheres that
-// move by their velocity without colliding, and sound state without a sound device.
+// A plain stand-in for Unity's camera, physics, sound and animation, not Unity itself: a pinhole camera (60 degrees),
+// spheres that move by their velocity without colliding, and sound state without a sound device.
 using System;
 using System.Collections.Generic;
 
