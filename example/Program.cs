@@ -1,5 +1,5 @@
-// Plays one short session of the game as a player would, each step through the game's own code, and prints what the
-// player sees after it. The engine's own log goes to the standard error.
+// Plays one short session as a player would, each step through the game's own code, and prints what the player sees
+// after it. The engine's log goes to the standard error.
 using System;
 using System.IO;
 using System.Linq;

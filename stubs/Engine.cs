@@ -67,14 +67,13 @@ namespace UnityEngine
 		public static float timeSinceLevelLoad { get; internal set; }
 	}
 
-	// Set by the host.
+	// Set by the host, which calls the ball's pointer events itself: no button is held here.
 	public static class Input
 	{
 		public static Vector3 mousePosition;
-		public static bool mouseButton, mouseButtonDown, mouseButtonUp;
-		public static bool GetMouseButton(int button) => mouseButton;
-		public static bool GetMouseButtonDown(int button) => mouseButtonDown;
-		public static bool GetMouseButtonUp(int button) => mouseButtonUp;
+		public static bool GetMouseButton(int button) => false;
+		public static bool GetMouseButtonDown(int button) => false;
+		public static bool GetMouseButtonUp(int button) => false;
 	}
 
 	// Set by the host.

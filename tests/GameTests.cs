@@ -60,6 +60,8 @@ public class GameTests
 		Scenes.Frames(1);
 		Scenes.Find<LoadLevel>("Page 3").loadLevel();
 		Scenes.Frames(1);
+		Find<LevelManager>().LoadLevelSelect();
+		Scenes.Frames(1);
 		Assert.Equal(3, Scene);
 	}
 

@@ -131,8 +131,9 @@ public class LevelManager : MonoBehaviour
 		else
 		{
 			int inArray = PlayerPrefs.GetInt("LastPlayedLevel", 1);
-			int arrayIndex = buildIndexToArrayIndex[inArray];
-			if (arrayIndex < 20)
+			if (!buildIndexToArrayIndex.TryGetValue(inArray, out int arrayIndex))
+				loadingLevelIndex = inArray;
+			else if (arrayIndex < 20)
 				loadingLevelIndex = SceneSelectsIndexes[0];
 			else if (arrayIndex < 40)
 				loadingLevelIndex = SceneSelectsIndexes[1];
