@@ -88,7 +88,7 @@ public class LevelManager : MonoBehaviour
 			buildIndexToArrayIndex[levels[i].buildIndex] = i;
 		}
         updateCompletedLevelsCount();
-        SceneManager.sceneLoaded += OnLevelWasLoaded2;
+        SceneManager.sceneLoaded += OnSceneLoaded;
         SceneManager.sceneLoaded += deleteOthers;
 		loadLevelSelectBase();
 
@@ -195,7 +195,7 @@ public class LevelManager : MonoBehaviour
 		SceneManager.LoadScene(loadingLevelIndex);
 	}
 
-	private void OnLevelWasLoaded2(Scene s, LoadSceneMode lsm)
+	private void OnSceneLoaded(Scene s, LoadSceneMode lsm)
 	{
 		int currentSceneBuildIndex = SceneManager.GetActiveScene().buildIndex;
 		if (animator)

@@ -37,10 +37,10 @@ public class SoundController : Observable
 		isMusicMuted = PlayerPrefs.GetInt("MusicMuted", 0) == 1;
 		isSfxMuted = PlayerPrefs.GetInt("SfxMuted", 0) == 1;
 		apply();
-		SceneManager.sceneLoaded += OnLevelLoaded;
+		SceneManager.sceneLoaded += OnSceneLoaded;
 	}
 
-	private void OnLevelLoaded(Scene s, LoadSceneMode lsm)
+	private void OnSceneLoaded(Scene s, LoadSceneMode lsm)
 	{
 		apply();
 	}
