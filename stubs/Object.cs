@@ -29,8 +29,7 @@ namespace UnityEngine
 			}
 		}
 		public static void DontDestroyOnLoad(Object o) => ((o as Component)?.gameObject ?? (GameObject)o).keep = true;
-		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-		public static Object FindObjectOfType(Type type) => Engine.Live<Component>().FirstOrDefault(type.IsInstanceOfType);
+		public static T FindObjectOfType<T>() where T : Object => Engine.Live<Component>().OfType<T>().FirstOrDefault();
 	}
 
 	public class GameObject : Object

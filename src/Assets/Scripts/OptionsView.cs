@@ -42,7 +42,7 @@ public class OptionsView : MonoBehaviour, iObserver
 	private void Awake()
 	{
 		animator = gameObject.GetComponent<Animator>();
-		levelManager = (LevelManager)FindObjectOfType(typeof(LevelManager));
+		levelManager = FindObjectOfType<LevelManager>();
 		soundController = levelManager.GetComponent<SoundController>();
 		muteMusic.onClick.AddListener(soundController.toggleMuteMusic);
 		muteSfx.onClick.AddListener(soundController.toggleMuteSfx);

@@ -45,7 +45,7 @@ public class SmallOptionsView : MonoBehaviour, iObserver
 
 	private void Start()
 	{
-		levelManager = (LevelManager)FindObjectOfType(typeof(LevelManager));
+		levelManager = FindObjectOfType<LevelManager>();
 		soundController = levelManager.GetComponent<SoundController>();
 		Debug.Log(soundController.name);
 		muteMusic.onClick.AddListener(soundController.toggleMuteMusic);
@@ -102,7 +102,7 @@ public class SmallOptionsView : MonoBehaviour, iObserver
 		if (soundController == null)
 		{
 			Debug.LogWarning("Sound controller is missing.");
-			levelManager = (LevelManager)FindObjectOfType(typeof(LevelManager));
+			levelManager = FindObjectOfType<LevelManager>();
 			soundController = levelManager.GetComponent<SoundController>();
 		}
 		if (soundController.IsMusicMuted)
