@@ -110,7 +110,7 @@ public class LevelManager : MonoBehaviour
 		if (currentBuildIndex == OpeningScene)
 		{
 			Debug.Log("LoadLevelSelect : current Scene is opening scene");
-			int levelToLoad = PlayerPrefs.GetInt("LastPlayedLevel", 1);
+			int levelToLoad = PlayerPrefs.GetInt("LastPlayedLevel", LevelSelectIndex);
 			if (SceneSelectsIndexes.Contains(levelToLoad))
 			{
 				loadingLevelIndex = levelToLoad;
@@ -130,7 +130,7 @@ public class LevelManager : MonoBehaviour
 		}
 		else
 		{
-			int inArray = PlayerPrefs.GetInt("LastPlayedLevel", 1);
+			int inArray = PlayerPrefs.GetInt("LastPlayedLevel", LevelSelectIndex);
 			if (!buildIndexToArrayIndex.TryGetValue(inArray, out int arrayIndex))
 				loadingLevelIndex = inArray;
 			else if (arrayIndex < 20)
