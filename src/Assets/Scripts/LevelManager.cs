@@ -130,9 +130,9 @@ public class LevelManager : MonoBehaviour
 		}
 		else
 		{
-			int inArray = PlayerPrefs.GetInt("LastPlayedLevel", LevelSelectIndex);
-			if (!buildIndexToArrayIndex.TryGetValue(inArray, out int arrayIndex))
-				loadingLevelIndex = inArray;
+			int levelToLoad = PlayerPrefs.GetInt("LastPlayedLevel", LevelSelectIndex);
+			if (!buildIndexToArrayIndex.TryGetValue(levelToLoad, out int arrayIndex))
+				loadingLevelIndex = levelToLoad;
 			else if (arrayIndex < 20)
 				loadingLevelIndex = SceneSelectsIndexes[0];
 			else if (arrayIndex < 40)
