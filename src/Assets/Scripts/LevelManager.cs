@@ -98,7 +98,7 @@ public class LevelManager : MonoBehaviour
     public void updateCompletedLevelsCount()
     {
         Debug.Log("Updating level completed count");
-        levelsCompleted = levels.Where(x => x.isCompleted).ToList().Count;
+        levelsCompleted = levels.Count(x => x.isCompleted);
     }
 
 	private void loadLevelSelectBase()
