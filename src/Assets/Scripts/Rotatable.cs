@@ -28,7 +28,7 @@ public class Rotatable: Undoable
     void Update()
     {
         r3d.MoveRotation(transform.rotation);
-        transform.RotateAround(center.transform.position, Velocity.normalized, Velocity.magnitude * Time.deltaTime);
+        transform.RotateAround(center.position, Velocity.normalized, Velocity.magnitude * Time.deltaTime);
     }
     private class RotatableData : UndoPutt.iUndoable
     {

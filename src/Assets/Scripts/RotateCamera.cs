@@ -38,7 +38,7 @@ public class RotateCamera : MonoBehaviour {
 		{
 			float deltaX = lastPos - Input.mousePosition.x;
 			deltaX *= -1;
-			Cameras.transform.RotateAround (centre.position, Vector3.up, deltaX * speed * Time.deltaTime);
+			Cameras.RotateAround (centre.position, Vector3.up, deltaX * speed * Time.deltaTime);
 			Cameras.LookAt (centre);
 			Vector3 temp = Cameras.rotation.eulerAngles;
 			temp.x = 30;
